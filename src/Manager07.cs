@@ -22,7 +22,7 @@ public class Manager07 : GameManager {
 	public GameObject st07_box;
 	public GameObject st07_set_stepladder;
 	public GameObject st07_set_stepladder_sub;
-	public Gimmic_ToggleObject st07_input;
+	public St08_Input st07_input;
 	public GameObject[] st07_input_btn;
 	public GameObject st07_input_error;
 	public GameObject st07_input_obj;
