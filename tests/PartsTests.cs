@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
@@ -10,10 +9,6 @@ public class PartsTests {
 	static readonly Vector3 [] transforms = { new Vector3(0, 0, 0), new Vector3(0, 0, -90), new Vector3(0, 0, -180) };
 	static readonly Color [] colors = { new Color(1, 0, 0), new Color(0, 1, 0), new Color(0, 0, 1) };
 	static readonly Sprite [] sprites = { new Sprite { name = "0" }, new Sprite { name = "1" }, new Sprite { name = "2" } };
-
-	internal static void Set (object target, string field, object value) {
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
-	}
 
 	internal static void Run (float seconds) {
 		for(float t = 0f; t < seconds; t += 0.02f){
@@ -33,11 +28,11 @@ public class PartsTests {
 		St08_Input input = new GameObject("input").AddComponent<St08_Input>();
 		UnityEvent clear = new UnityEvent();
 		clear.AddListener(on_clear);
-		Set(input, "mode", mode);
-		Set(input, "input_objs", digits);
-		Set(input, "change_transform", transforms);
-		Set(input, "change_color", colors);
-		Set(input, "clear", clear);
+		Play.Set(input, "mode", mode);
+		Play.Set(input, "input_objs", digits);
+		Play.Set(input, "change_transform", transforms);
+		Play.Set(input, "change_color", colors);
+		Play.Set(input, "clear", clear);
 		input.input_max = 3;
 		input.answer_text = answer;
 		Run(0.02f);
