@@ -17,10 +17,9 @@ namespace UnityEngine {
 			return new GameObject(original.name + "(Clone)") as T;
 		}
 
+		/// <summary>Takes the object out of the scene.</summary>
 		public static void Destroy(Object obj) {
-			GameObject gameObject = obj as GameObject;
-			gameObject.SetActive(false);
-			Host.objects.Remove(gameObject);
+			Host.objects.Remove(obj as GameObject);
 		}
 	}
 
