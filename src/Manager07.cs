@@ -208,7 +208,7 @@ public class Manager07 : GameManager {
 			intro_flg = true;
 		}
 
-		if (st07_up_leaflet [0].activeSelf) {
+		if (st07_up_leaflet [1].activeSelf) {
 			St07_Leaflet_Open (false, false);
 		}
 		// Pickup sets 1; the first back press shows stage text 12 and sets 2, and the next one

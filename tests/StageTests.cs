@@ -91,7 +91,10 @@ public class StageTests {
 		Assert.Equal("Stage_12", stage.ui.text.text_gimmic);
 		Played(play, null, "back", "tap Up_Leaflet_01");
 		Assert.True(stage.st07_up_leaflet[1].activeSelf);
-		Played(play, null, "back", "tap St07_Basket_LockOpen");
+		Played(play, null, "back");
+		Assert.True(stage.st07_up_leaflet[0].activeSelf);
+		Assert.False(stage.st07_up_leaflet[1].activeSelf);
+		Played(play, null, "tap St07_Basket_LockOpen");
 		Assert.Equal("Stage_0", stage.ui.text.text_gimmic);
 
 		Played(play, null, "tap St07_Key");
