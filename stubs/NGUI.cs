@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public abstract class UITweener : MonoBehaviour {
 	public float duration = 1f;
-	public float factor { get; private set; }
+	float factor;
 	int direction;
 
 	public void PlayForward() { direction = 1; }

@@ -111,14 +111,12 @@ namespace UnityEngine {
 		}
 	}
 
-	public class YieldInstruction { }
-
-	public class WaitForSeconds : YieldInstruction {
+	public class WaitForSeconds {
 		internal readonly float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class Coroutine : YieldInstruction {
+	public sealed class Coroutine {
 		readonly IEnumerator routine;
 		object wait;
 		float until;
@@ -233,9 +231,6 @@ namespace UnityEngine {
 		static readonly Dictionary<string, object> values = new Dictionary<string, object>();
 		public static string GetString(string key, string defaultValue) {
 			return values.TryGetValue(key, out object value) ? (string)value : defaultValue;
-		}
-		public static int GetInt(string key, int defaultValue) {
-			return values.TryGetValue(key, out object value) ? (int)value : defaultValue;
 		}
 		public static void SetInt(string key, int value) {
 			values[key] = value;

@@ -171,7 +171,7 @@ public class StageTests {
 		Played(play, null, "next");
 		Assert.Equal("Clear_0", play.manager.ui.text.text_gimmic);
 		string output = Played(play, null, "back");
-		Assert.Equal(7, PlayerPrefs.GetInt("clear_stage", 0));
+		Assert.Contains("saved: clear_stage = 7", output);
 		Assert.Contains("sent: http://localhost:8080/clear stage=7", output);
 		Assert.Equal("Stage08", play.scene);
 		Assert.IsType<Manager08>(play.manager);
@@ -271,7 +271,7 @@ public class StageTests {
 		string output = Played(play, null, "tap St08_Up_Letter_05", "tap St08_Up_Letter_05", "tap St08_Door_02");
 		Assert.Equal("Stage_20", stage.ui.text.text_gimmic);
 		Assert.True(stage.st08_doors[0].activeSelf);
-		Assert.Equal(8, PlayerPrefs.GetInt("clear_stage", 0));
+		Assert.Contains("saved: clear_stage = 8", output);
 		Assert.Contains("ad banner hidden", output);
 		Assert.Contains("sent: http://localhost:8080/clear stage=8", output);
 		output = Played(play, null, "back");
