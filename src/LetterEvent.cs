@@ -28,8 +28,11 @@ public class LetterEvent : MonoBehaviour
 
     public void LetterText()
     {
-        // There is no bounds check: paging beyond the last entry throws IndexOutOfRangeException.
-        text_point++;
+        // Paging stops at the last entry.
+        if (text_point < letter_texts.Length - 1)
+        {
+            text_point++;
+        }
         letter_label.text = letter_texts[text_point];
     }
 

@@ -119,6 +119,7 @@ public class St08_Input : MonoBehaviour {
 				break;
 				
 				case Mode.Position:
+				case Mode.TweenPosition:
 				input_objs[i].transform.localPosition = change_transform[0];
 				break;
 				

@@ -87,6 +87,11 @@ public class PartsTests {
 		Assert.Equal(1, cleared);
 		input.ToggleInput(1);
 		Assert.Equal(2, cleared);
+
+		St08_Input moved = MakeInput(St08_Input.Mode.TweenPosition, "99", () => { }, out GameObject [] moved_digits);
+		moved.ToggleInput(1);
+		moved.ToggleInput(101);
+		Assert.Equal(transforms[0], moved_digits[1].transform.localPosition);
 	}
 
 	[Fact]
@@ -108,6 +113,8 @@ public class PartsTests {
 		Assert.Equal("b", letter.letter_label.text);
 		Assert.True(letter.letter_label.gameObject.activeSelf);
 
+		letter.LetterText();
+		Assert.Equal("c", letter.letter_label.text);
 		letter.LetterText();
 		Assert.Equal("c", letter.letter_label.text);
 
