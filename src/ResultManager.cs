@@ -28,7 +28,7 @@ public class ResultManager : MonoBehaviour
 
     public IEnumerator Ending_01()
     {
-        ending_obj.gameObject.SetActive(true);
+        ending_obj.SetActive(true);
         result_obj.gameObject.SetActive(true);
         ending_screen.transform.localPosition = new Vector3(0, 0, 0);
         yield return new WaitForSeconds(1.0f);

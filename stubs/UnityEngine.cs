@@ -28,7 +28,6 @@ namespace UnityEngine {
 		public bool activeSelf { get; private set; } = true;
 		public bool activeInHierarchy => activeSelf;
 		public Transform transform { get; }
-		public GameObject gameObject => this;
 
 		public GameObject(string name = "GameObject") {
 			this.name = name;
