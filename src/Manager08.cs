@@ -193,7 +193,7 @@ public class Manager08 : GameManager {
 	 */
 	public override void TapBtnAction () {
 		base.TapBtnAction();
-		string text_point = ui.text.text_gimmic;
+		string txt = ui.text.text_gimmic;
 	}
 	
 	/**
