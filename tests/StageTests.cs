@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Each job of the Opening, Stage07 and Stage08, loaded and played as the example does.
+/// The play of the Opening, Stage07 and Stage08, loaded and played as the example does.
 /// </summary>
 public class StageTests {
 	static readonly string [] intro08 = { "next", "next", "back" };
